@@ -1,0 +1,20 @@
+using UnityEngine;
+
+
+
+namespace WelraZo
+{
+	public class WeldeDorTool
+	{
+		private const string version = "1.3";
+		public static void Init(object mobclickAgent)
+		{
+				
+				AndroidJavaClass cls_agent = (AndroidJavaClass)mobclickAgent;
+				cls_agent.CallStatic("setWrapper", "Unity", version);
+			
+		}
+		
+	}
+	
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CoinData
+{
+    public float time;
+    public string args = string.Empty;
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class NeedMoreLifeBox : GameUI
+{
+    public UILabel lifeBuyCount;
+    public UISprite lifeCostType;
+    public UILabel lifeCostValue;
+    public UICallback callback;
+    public AudioClip openAudio;
+
+    public override void OnActive()
+    {
+        base.OnActive();
+        AudioCenter.PlaySound(openAudio);
+        RefreshUI();
+    }
+
+    public void RefreshUI()
+    {
+        GameShop.Data data = GameShop.Instance.ShopLife;
+        lifeBuyCount.text = string.Format("x{0}", data.buyValue);
+        lifeCostType.spriteName = GameConfig.GetCostIcon(data.costType);
+        lifeCostValue.text = string.Format("{0}", data.costValue);
+    }
+
+    public void OnBackClick()
+    {
+        ui.PopAndInactivePanel<NeedMoreLifeBox>();
+    }
+
+    public void OnBuyClick()
+    {
+        PlayerData playerData = GameData.playerData;
+        GameShop.Data data = GameShop.Instance.ShopLife;
+        int result = playerData.Pay(data.costType, data.costValue);
+        if (result < 0)
+        {
+            // Can not afford.
+            ShopPanel.CanNotAfford(data.costType, -result, OnBuyClick);
+            return;
+        }
+        playerData.Earn(data.buyType, data.buyValue);
+        OnBackClick();
+
+        if (callback != null)
+            callback();
+
+        AudioCenter.PlaySound(ui.buyAudio);
+
+        ui.ToggleEvent("RefreshPlayerProperty");
+    }
+}
