@@ -1,0 +1,23 @@
+// Stand-ins for the Java ad helpers called through AndroidJavaClass: com.game.admob.AdBannerHelper (banner),
+// com.game.featured.Interstitial and com.game.featured.FeaturedHelperJNI (full-screen and exit ads). They show nothing.
+namespace com.game.admob
+{
+    public static class AdBannerHelper
+    {
+        public static void showAd(string position) { }
+        public static void hideAd() { }
+    }
+}
+
+namespace com.game.featured
+{
+    public static class Interstitial
+    {
+        public static void showInterstitial() { }
+    }
+
+    public static class FeaturedHelperJNI
+    {
+        public static void openFeaturedDialogJni(int type) { }
+    }
+}
