@@ -74,8 +74,8 @@ public class RuntimeData
         GamePet.Data petData = GameMain.pet.selectedPetData;
         GameConfig_Role.LvData roleLv = roleData.lvData;
 
-        UpdateAdditionData((int)GameConfig_Prop.AdditiveType.Score, roleData.scoreAddition);
-        UpdateAdditionData((int)GameConfig_Prop.AdditiveType.Coin, roleData.coinAddition);
+        UpdateAdditionData((int)GameConfig_Addition.AdditionIDType.ScoreAddition, roleData.scoreAddition);
+        UpdateAdditionData((int)GameConfig_Addition.AdditionIDType.CoinAddition, roleData.coinAddition);
 
         if (null != petData)
         {
@@ -86,10 +86,10 @@ public class RuntimeData
         }
 
         _scoreAddition = 0;
-        int scorekey = (int)GameConfig_Prop.AdditiveType.Score;
+        int scorekey = (int)GameConfig_Addition.AdditionIDType.ScoreAddition;
         addition.TryGetValue(scorekey, out _scoreAddition);
         _coinAddition = 0;
-        int coinKey = (int)GameConfig_Prop.AdditiveType.Coin;
+        int coinKey = (int)GameConfig_Addition.AdditionIDType.CoinAddition;
         addition.TryGetValue(coinKey, out _coinAddition);
     }
 
@@ -121,37 +121,37 @@ public class RuntimeData
 
     public float MagnetWithAddition(float value)
     {
-        int percentAdditionID = (int)GameConfig_Prop.AdditiveType.MagnetTimePercent;
-        int secondsAdditionID = (int)GameConfig_Prop.AdditiveType.MagnetTimeSeconds;
+        int percentAdditionID = (int)GameConfig_Addition.AdditionIDType.MagnetTimePercentAddition;
+        int secondsAdditionID = (int)GameConfig_Addition.AdditionIDType.MagnetTimeSecondsAddition;
         return AdditionValue(percentAdditionID, secondsAdditionID, value);
     }
 
     public float IronWithAddition(float value)
     {
-        int percentAdditionID = (int)GameConfig_Prop.AdditiveType.IronTimePercent;
-        int secondsAdditionID = (int)GameConfig_Prop.AdditiveType.IronTimeSeconds;
+        int percentAdditionID = (int)GameConfig_Addition.AdditionIDType.IronTimePercentAddition;
+        int secondsAdditionID = (int)GameConfig_Addition.AdditionIDType.IronTimeSecondsAddition;
         return AdditionValue(percentAdditionID, secondsAdditionID, value);
 
     }
 
     public float PhoenixSkillWithAddition(float value)
     {
-        int percentAdditionID = (int)GameConfig_Prop.AdditiveType.PhoenixTimePercent;
-        int secondsAdditionID = (int)GameConfig_Prop.AdditiveType.PhoenixTimeSeconds;
+        int percentAdditionID = (int)GameConfig_Addition.AdditionIDType.PhoenixSkillTimePercentAddition;
+        int secondsAdditionID = (int)GameConfig_Addition.AdditionIDType.PhoenixSkillTimeSecondsAddition;
         return AdditionValue(percentAdditionID, secondsAdditionID, value);
     }
 
     public float GorillaSkillWithAddition(float value)
     {
-        int percentAdditionID = (int)GameConfig_Prop.AdditiveType.GorillaTimePercent;
-        int secondsAdditionID = (int)GameConfig_Prop.AdditiveType.GorillaTimeSeconds;
+        int percentAdditionID = (int)GameConfig_Addition.AdditionIDType.GorillaSkillTimePercentAddition;
+        int secondsAdditionID = (int)GameConfig_Addition.AdditionIDType.GorillaSkillTimeSecondsAddition;
         return AdditionValue(percentAdditionID, secondsAdditionID, value);
     }
 
     public float RocketSkillWithAddition(float value)
     {
-        int percentAdditionID = (int)GameConfig_Prop.AdditiveType.RocketTimePercent;
-        int secondsAdditionID = (int)GameConfig_Prop.AdditiveType.RocketTimeSeconds;
+        int percentAdditionID = (int)GameConfig_Addition.AdditionIDType.RocketSkillTimePercentAddition;
+        int secondsAdditionID = (int)GameConfig_Addition.AdditionIDType.RocketSkillTimeSecondsAddition;
         return AdditionValue(percentAdditionID, secondsAdditionID, value);
     }
 

@@ -439,7 +439,7 @@ public class GameMail : MonoBehaviour {
 				break;
 			}
 			case Data.RedirectType.Purchase: {
-				Purchase purchase = GameMain.purchase;
+				PurchaseTool purchase = GameMain.purchase;
 				purchase.PurchaseItem(data.redirectDetail, delegate() {
 					CollectRewards(data);
 					RemoveServerEvent(data.id);

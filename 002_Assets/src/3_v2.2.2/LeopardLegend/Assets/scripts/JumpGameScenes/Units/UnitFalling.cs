@@ -31,8 +31,9 @@ public class UnitFalling : UnitEnemy
     private UnitStatus status;
     private float passTime;
 
-    protected void Init()
+    protected override void Init()
     {
+        base.Init();
         this.explodeEffect = this.GetComponent<EffectController>();
         if (!this.audioSource)
         {
