@@ -257,7 +257,7 @@ public class RuntimeUI : GameUI {
 			onGamePause();
 		}
 
-		ui.PushAndActivePanel<PausePanel> ();
+		ui.PushAndActivePanel<PausePanel> (false);
 		
 		ResetPauseCount ();
 	}
@@ -397,7 +397,7 @@ public class RuntimeUI : GameUI {
 	public void ShowRevivePanel(){
 		RuntimeData runtimeData = GameData.runtimeData;
 		if (runtimeData.GetNowReviveCost () > 0) {
-			ui.PushAndActivePanel<RevivePanel>();
+			ui.PushAndActivePanel<RevivePanel>(false);
 		} else {
 			GameMain.Instance.OnGameEnd();
 		}
