@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +9,7 @@ public class StartTests
     public void ASavedPlayerGetsTheCoverThenTheHallWithTheirCountsAndTheDailyReward()
     {
         PlayerLoop.Reset();
-        Scenes.Setup(Directory.CreateTempSubdirectory("game-start").FullName);
+        Scenes.Setup(System.IO.Directory.CreateTempSubdirectory("game-start").FullName);
         GameUtils.secretKey = GameUtils.StringToBytes(Scenes.SecretKey);
         GameUtils.SaveUserData("player", "{\"isGreenHand\":false,\"coinCount\":1234,\"diamondCount\":56,\"lifeCount\":7,"
             + "\"lifeRecoverStamp\":" + DateTime.UtcNow.Ticks + "}");
@@ -21,13 +20,24 @@ public class StartTests
         Commands.Frames(120);
         Assert.StartsWith("[CoverUI]", Commands.Show());
 
-        Commands.Run("click CoverUI OnStartClick", TextWriter.Null);
-        string hall = Commands.Show();
+        string hall = TestGame.Do("click CoverUI OnStartClick", "show");
         Assert.Contains("[HallUI]", hall);
         Assert.Contains("coinCountLabel: 1,234", hall);
         Assert.Contains("diamondCountLabel: 56", hall);
         Assert.Contains("lifeCountLabel: 7", hall);
         Assert.Contains("[DailyRewardPanel]", hall);
         Assert.Contains("Day1/dayLabel: Day 1", hall);
+    }
+
+    [Fact]
+    public void ANewPlayerGetsTheGreenHandRoundAndItsEndIsSaved()
+    {
+        TestGame.Start();
+        Assert.True(GameData.playerData.isGreenHand);
+        Assert.Contains("[RuntimeUI]", TestGame.Do("show"));
+
+        TestGame.Do("hold 1500");
+
+        Assert.False(PlayerData.LoadFromLocal().isGreenHand);
     }
 }
