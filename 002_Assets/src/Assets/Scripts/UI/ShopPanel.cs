@@ -113,18 +113,18 @@ public class ShopPanel : GameUI
 			}			
 			box.diamondCost = Mathf.CeilToInt(needValue * avgPrice);
 
-			ui.PushAndActivePanel<NeedMoreCoinBox>(); 
+			ui.PushAndActivePanel<NeedMoreCoinBox>(false); 
 		break;
 		case GameConfig.TradeType.Diamond:
 			NeedMoreDiamondBox needdiamond = ui.GetUIScript<NeedMoreDiamondBox>();
 			needdiamond.callback = callback;
 			needdiamond.diamondNeed = needValue;
-			ui.PushAndActivePanel("NeedMoreDiamondBox"); 
+			ui.PushAndActivePanel("NeedMoreDiamondBox", false); 
 			break;
 		case GameConfig.TradeType.Life:
 			NeedMoreLifeBox needlife = ui.GetUIScript<NeedMoreLifeBox>();
 			needlife.callback = callback;
-			ui.PushAndActivePanel<NeedMoreLifeBox>(); 
+			ui.PushAndActivePanel<NeedMoreLifeBox>(false); 
 			break;
 		}		
 	}
