@@ -18,9 +18,9 @@ public class NeedMoreLifeBox : GameUI
     public void RefreshUI()
     {
         GameShop.Data data = GameShop.Instance.ShopLife;
-        lifeBuyCount.text = string.Format("x{0}", data.buyValue);
+        lifeBuyCount.text = string.Format("x{0}", GameShop.GetRealBuy(data.buyValue, data.extraPresent));
         lifeCostType.spriteName = GameConfig.GetCostIcon(data.costType);
-        lifeCostValue.text = string.Format("{0}", data.costValue);
+        lifeCostValue.text = string.Format("{0}", GameShop.GetRealCost(data.costValue, data.onSaleOff));
     }
 
     public void OnBackClick()
@@ -32,14 +32,14 @@ public class NeedMoreLifeBox : GameUI
     {
         PlayerData playerData = GameData.playerData;
         GameShop.Data data = GameShop.Instance.ShopLife;
-        int result = playerData.Pay(data.costType, data.costValue);
+        int result = playerData.Pay(data.costType, GameShop.GetRealCost(data.costValue, data.onSaleOff));
         if (result < 0)
         {
             // Can not afford.
             ShopPanel.CanNotAfford(data.costType, -result, OnBuyClick);
             return;
         }
-        playerData.Earn(data.buyType, data.buyValue);
+        playerData.Earn(data.buyType, GameShop.GetRealBuy(data.buyValue, data.extraPresent));
         OnBackClick();
 
         if (callback != null)
