@@ -41,6 +41,7 @@ public class GameRole : MonoBehaviour
     {
         role = GameData.gameConfig.role;
         me = GameData.playerData;
+        GameController.Instance.gameEvent.RegisterEvent("OnSaleDataRefresh", RefreshRoleData);
 
         RefreshRoleData();
     }

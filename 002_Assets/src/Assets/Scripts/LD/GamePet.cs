@@ -18,6 +18,7 @@ public class GamePet : MonoBehaviour {
 	public void Init() {
 		pet = GameData.gameConfig.pet;
 		me = GameData.playerData;
+		GameController.Instance.gameEvent.RegisterEvent("OnSaleDataRefresh", RefreshPetData);
 
 		RefreshPetData();
 	}
