@@ -106,6 +106,18 @@ public static class Scenes
         var rolePanel = scene.GetComponentInChildren<RolePanel>(true);
         rolePanel.propertyList = new[] { "Iron", "Magnet", "PhoenixSkill", "GorillaSkill", "RocketSkill" }
             .Select(k => (RolePanel.PropertyBlock)Fill(new RolePanel.PropertyBlock { key = k }, rolePanel.gameObject, 1, k + ".")).ToArray();
+        // labels that sit inside a part the code shows and hides
+        var hall = (HallUI)ui.panels[1];
+        Under(hall.lifeNormalBlock, hall.lifeCountLabel, hall.lifeRecoverTimeLabel);
+        Under(hall.lifeInfiniteBlock, hall.lifeInfiniteTimeLabel);
+        Under(rolePanel.upgradePart.gameObject, rolePanel.upgradeCostIcon, rolePanel.upgradeCostLabel);
+        Under(rolePanel.lockedPart, rolePanel.lockedCostIcon, rolePanel.lockedCostValue);
+        var setting = scene.GetComponentInChildren<SettingPanel>(true);
+        Under(setting.fbReward, setting.fbRewardIcon, setting.fbRewardLabel);
+        var petCell = prefabs.GetComponentInChildren<PetCell>(true);
+        Under(petCell.buyPart.gameObject, petCell.buyCostIcon, petCell.buyCostValue);
+        var propCell = prefabs.GetComponentInChildren<PropCell>(true);
+        Under(propCell.countDot.gameObject, propCell.countNumber);
         var days = scene.GetComponentInChildren<DailyRewardPanel>(true).table;
         for (int i = 0; i < Csv("Config/daily_reward").Count; i++)
         {
@@ -395,6 +407,11 @@ public static class Scenes
         c.isTrigger = true;
         c.size = new Vector2(w, h);
         return c;
+    }
+
+    static void Under(GameObject part, params Component[] children)
+    {
+        foreach (var c in children) c.transform.parent = part.transform;
     }
 
     static void Label(GameObject go, string text) => go.AddComponent<UILabel>().text = text;
