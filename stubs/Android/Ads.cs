@@ -1,5 +1,6 @@
 // Stand-ins for the Java ad helpers called through AndroidJavaClass: com.game.admob.AdBannerHelper (banner),
-// com.game.featured.Interstitial and com.game.featured.FeaturedHelperJNI (full-screen and exit ads). They show nothing.
+// com.game.featured.Interstitial and com.game.featured.FeaturedHelperJNI (full-screen and exit ads). They show nothing;
+// the exit dialogs asked for are recorded.
 namespace com.game.admob
 {
     public static class AdBannerHelper
@@ -18,6 +19,9 @@ namespace com.game.featured
 
     public static class FeaturedHelperJNI
     {
-        public static void openFeaturedDialogJni(int type) { }
+        // the types of the dialogs asked for, in order
+        public static readonly System.Collections.Generic.List<int> Opened = new System.Collections.Generic.List<int>();
+
+        public static void openFeaturedDialogJni(int type) => Opened.Add(type);
     }
 }
