@@ -138,6 +138,12 @@ public class HallTests
         Assert.Contains("levelLabel: Lv.2", after);
         Assert.Contains("coins 0, diamonds 19", after);
         Assert.Equal(2, PlayerData.LoadFromLocal().roles["1"]);
+
+        GameData.playerData.diamondCount = 3;
+        string shop = TestGame.Do("click RolePanel UpgradeRole", "click NeedMoreCoinBox OnBuyClick", "show");
+        Assert.DoesNotContain("[NeedMoreCoinBox]", shop);
+        Assert.Contains("moneyPriceLabel: $0.99", shop);
+        Assert.Contains("coins 0, diamonds 3", shop);
     }
 
     [Fact]
@@ -271,5 +277,130 @@ public class HallTests
 
         Assert.StartsWith("[CoverUI]", TestGame.Do("key Escape", "show"));
         Assert.Equal(asked + 1, FeaturedHelperJNI.Opened.Count);
+    }
+
+    // The rules under the jobs.
+
+    [Fact]
+    public void DiamondsAndLivesArePaidOnlyWhenAffordedInfiniteLifeAddsUpAndEachPropKeepsItsCount()
+    {
+        TestGame.StartInHall();
+        PlayerData me = GameData.playerData;
+        float hours = GameData.gameConfig.lifeInfiniteDuration;
+
+        Assert.Equal(-5, me.Afford(GameConfig.TradeType.Diamond, 25));
+        Assert.Equal(-5, me.Pay(GameConfig.TradeType.Diamond, 25));
+        Assert.Equal(20, me.diamondCount);
+        Assert.Equal(0, me.Pay(GameConfig.TradeType.Life, 10));
+        Assert.Equal(-1, me.Pay(GameConfig.TradeType.Life, 1));
+        Assert.Equal(0, me.lifeCount);
+
+        me.Earn(GameConfig.TradeType.InfLife, 2);
+        me.Earn(GameConfig.TradeType.InfLife, 1);
+        Assert.True(me.isInLifeInfinite);
+        Assert.Equal(3 * hours, me.lifeInfiniteDuration);
+        Assert.False(me.isInfiniteLifeForever);
+        me.Earn(GameConfig.TradeType.InfLife, 0);
+        Assert.True(me.isInfiniteLifeForever && me.isLifeGiftPackGet);
+
+        foreach (int id in new[] { 11, 12, 13, 14, 15 }) me.SetPropCount(id, id);
+        PlayerData saved = PlayerData.LoadFromLocal();
+        Assert.Equal(new[] { 11, 12, 13, 14, 15 }, new[] { 11, 12, 13, 14, 15 }.Select(saved.GetPropCount));
+        Assert.Equal(0, saved.GetPropCount(10));
+        Assert.Equal(0, saved.lifeCount);
+    }
+
+    [Fact]
+    public void RoleUpgradesCostMoreEachLevelAdditionsGrowAndTheMaxLevelReachesTheTopStats()
+    {
+        TestGame.StartInHall(",\"roles\":{\"1\":1,\"5\":29}");
+        GameRole roles = GameMain.role;
+        GameRole.Data Wolverine() => roles.roleList.Find(r => r.id == 5);
+        GameRole.Data batman = roles.roleList.Find(r => r.id == 2);
+
+        Assert.True(batman.isLocked);
+        Assert.Equal(1.5f, batman.scoreAddition);
+        Assert.Equal(GameConfig.TradeType.Coin, Wolverine().upgradeCostType);
+        Assert.Equal(600 * 29, Wolverine().upgradeCostValue);
+        Assert.Equal(2 * 29f, Wolverine().coinAddition);
+
+        roles.UpgradeRole(Wolverine());
+        roles.UpgradeRole(Wolverine());
+
+        GameRole.Data top = Wolverine();
+        GameConfig_Role.LvData max = GameData.gameConfig.role.maxLvData;
+        Assert.Equal(30, top.lv);
+        Assert.Null(top.nextLvData);
+        Assert.Equal(30, PlayerData.LoadFromLocal().roles["5"]);
+        Assert.Equal(new[] { max.ironBuffTime, max.magnetBuffTime, max.phoenixSkillTime, max.gorillaSkillTime, max.rocketSkillTime },
+            new[] { top.lvData.ironBuffTime, top.lvData.magnetBuffTime, top.lvData.phoenixSkillTime, top.lvData.gorillaSkillTime, top.lvData.rocketSkillTime }
+                .Select(v => (float)Math.Round(v, 2)));
+        Assert.Equal(6.3f, GameConfig_Role.GetLevelData(GameData.gameConfig.role.roleDatas[4], 2).ironBuffTime, 3);
+    }
+
+    [Fact]
+    public void ShopPricesTakeTheServersSalesCoinPacksTheRoleLevelBonusAndTheCoinBoxADiamondEstimate()
+    {
+        TestGame.StartInHall(",\"roles\":{\"1\":9}");
+        GameShop shop = GameShop.Instance;
+
+        Assert.Equal(1000, GameShop.GetCoinBuy(1000));
+        GameData.playerData.roles["2"] = 10;
+        Assert.Equal(1500, GameShop.GetCoinBuy(1000));
+        GameData.playerData.roles["2"] = 20;
+        Assert.Equal(2000, GameShop.GetCoinBuy(1000));
+        GameData.playerData.roles["2"] = 2;
+
+        Assert.Equal(new[] { 2, 12 }, shop.ShopList.Where(d => d.onSaleOff > 0 || d.extraPresent > 0).Select(d => d.id));
+        GameShop.Data gem2 = shop.ShopList.Find(d => d.id == 2), coin2 = shop.ShopList.Find(d => d.id == 12);
+        Assert.Equal(660, GameShop.GetRealBuy(gem2.buyValue, gem2.extraPresent));
+        Assert.Equal(35, GameShop.GetRealCost(coin2.costValue, coin2.onSaleOff));
+        Assert.Equal(66, GameShop.GetRealCost(99, 33));
+        Assert.Equal(0, shop.ShopLife.onSaleOff + shop.ShopLife.extraPresent);
+
+        ShopPanel.CanNotAfford(GameConfig.TradeType.Coin, 100);
+        Assert.Equal(1, UIController.Instance.GetUIScript<NeedMoreCoinBox>().diamondCost);
+        ShopPanel.CanNotAfford(GameConfig.TradeType.Coin, 5000);
+        Assert.Equal(34, UIController.Instance.GetUIScript<NeedMoreCoinBox>().diamondCost);
+    }
+
+    [Fact]
+    public void LivesRecoverNoFurtherThanTheMaxAndSpendingAFullStockStartsTheRecoveryClock()
+    {
+        TestGame.Start(Player(",\"lifeCount\":8", 3600));
+
+        string hall = TestGame.Do("click CoverUI OnStartClick", "click DailyRewardPanel OnCloseClick", "show");
+        Assert.Contains("lifeCountLabel: 10", hall);
+        Assert.Contains("lifeRecoverTimeLabel: full", hall);
+
+        TestGame.Do("click HallUI OnStartGameClick");
+        PlayerData saved = PlayerData.LoadFromLocal();
+        Assert.Equal(9, saved.lifeCount);
+        Assert.InRange(DateTime.UtcNow.Ticks - saved.lifeRecoverStamp, 0, 10 * Second);
+    }
+
+    [Fact]
+    public void TheLoginStreakGrowsAfterARewardedYesterdayRestartsAfterAGapAndWrapsAfterNineDays()
+    {
+        Application.persistentDataPath = Directory.CreateTempSubdirectory("game-test").FullName;
+        GameUtils.secretKey = GameUtils.StringToBytes("test");
+        int today = GameUtils.GetTodayDateStamp();
+        int yesterday = GameUtils.GetDateStamp(DateTime.Now.AddDays(-1));
+        PlayerData Login(int lastLogin, int lastReward, int days)
+        {
+            PlayerData p = new PlayerData { lastLoginStamp = lastLogin, lastLoginRewardStamp = lastReward, loginRewardDays = days, loginRewardGet = true };
+            p.Init();
+            return p;
+        }
+
+        PlayerData next = Login(yesterday, yesterday, 2);
+        Assert.Equal(3, next.loginRewardDays);
+        Assert.False(next.loginRewardGet);
+        Assert.Equal(today, next.lastLoginStamp);
+        Assert.Equal(0, Login(yesterday, GameUtils.GetDateStamp(DateTime.Now.AddDays(-2)), 5).loginRewardDays);
+        Assert.Equal(0, Login(yesterday, yesterday, 8).loginRewardDays);
+        PlayerData again = Login(today, yesterday, 4);
+        Assert.Equal(4, again.loginRewardDays);
+        Assert.True(again.loginRewardGet);
     }
 }
