@@ -429,7 +429,7 @@ public class HallUI : GameUI
     {
       ui.PushAndActivePanel(panel.GetType().Name, false);
     }
-    else if (currentUI.Equals(panel) == false)
+    else if (currentUI.Equals(panel.GetType().Name) == false)
     {
       BackToNormal();
       ui.PopAndInactivePanel(currentUI);
