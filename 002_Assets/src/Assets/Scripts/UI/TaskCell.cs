@@ -156,7 +156,7 @@ public class TaskCell : ListCell
 		var giftUI = ui.GetUIScript<GiftGetBox>();
 		giftUI.data.icon = iconImg;
 		giftUI.data.count = _data.rewardValue;
-		ui.PushAndActivePanel<GiftGetBox>();
+		ui.PushAndActivePanel<GiftGetBox>(false);
 		
 		GameTask.Data nextTask = GameMain.task.CollectTask(cell._data);
 		
