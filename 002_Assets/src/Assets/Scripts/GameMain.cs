@@ -108,6 +108,7 @@ public class GameMain : MonoBehaviour {
 		rank.Init();
 		role.Init();
 		pet.Init();
+		GameData.playerData.Init();	// after the managers, so that they see a new day
 		CoinGroup.LoadCoinData();
 
 		ImageCache cache = ImageCache.Instance;

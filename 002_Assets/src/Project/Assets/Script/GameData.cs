@@ -43,7 +43,6 @@ public class GameData : MonoBehaviour
 
         _playerData = PlayerData.LoadFromLocal();
         _playerConfig = PlayerConfig.LoadFromLocal();
-        _playerData.Init();
         _playerConfig.Init();
     }
 
