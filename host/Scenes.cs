@@ -112,6 +112,10 @@ public static class Scenes
             var cell = Add<DailyRewardCell>(days, "Day" + (i + 1));
             Fill(cell, cell.gameObject, 1);
         }
+        var rank = scene.GetComponentInChildren<RankPanel>(true);
+        Under(rank.NoListPanel, rank.bestScoreLabel, rank.fbReward, rank.avatarIcon);
+        Under(rank.fbReward.gameObject, rank.fbRewardIcon, rank.fbRewardCount);
+        Under(rank.ListPanel, rank.uiScrollView, rank.uiGrid);
         var guide = scene.GetComponentInChildren<GreenHandUI>(true);
         Label(guide.touchGuide, "Tap to jump to the other wall");
         Label(guide.coinGuide, "Jump through the coins to collect them");
@@ -395,6 +399,12 @@ public static class Scenes
         c.isTrigger = true;
         c.size = new Vector2(w, h);
         return c;
+    }
+
+    // Parts the scene keeps inside a block that the code shows or hides.
+    static void Under(GameObject block, params Component[] parts)
+    {
+        foreach (var part in parts) part.transform.parent = block.transform;
     }
 
     static void Label(GameObject go, string text) => go.AddComponent<UILabel>().text = text;
