@@ -1,5 +1,7 @@
 // Stand-in for Unity's WWW and WWWForm: the request completes when constructed (file: URLs read from disk,
 // http(s): through HttpClient), so isDone is true at once; text/bytes/error/texture/responseHeaders as in Unity.
+// A relative URL is taken relative to the game server's address, the events URL (com.dh.hero.UnityBridge), as the
+// server's events name their images (stubs/server/).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,7 +43,7 @@ public class WWW : IDisposable
         this.url = url;
         try
         {
-            var uri = new Uri(url);
+            var uri = Uri.TryCreate(url, UriKind.Absolute, out var abs) ? abs : new Uri(new Uri(com.dh.hero.UnityBridge.getConfigUrl()), url);
             if (uri.IsFile) { bytes = File.ReadAllBytes(uri.LocalPath); return; }
             var request = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, uri) { Content = body };
             if (headers != null)

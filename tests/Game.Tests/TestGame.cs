@@ -20,11 +20,12 @@ static class TestGame
         Commands.Frames(120);
     }
 
-    // A saved non-new player (extra JSON fields after the counts), through the cover and the day's reward into the hall.
+    // A saved non-new player (extra JSON fields after the counts), through the cover, the day's reward and the
+    // start-up ad into the hall.
     public static void StartInHall(string playerFields = "")
     {
         Start("{\"isGreenHand\":false,\"lifeRecoverStamp\":" + DateTime.UtcNow.Ticks + playerFields + "}");
-        Do("click CoverUI OnStartClick", "click DailyRewardPanel OnCloseClick");
+        Do("click CoverUI OnStartClick", "click DailyRewardPanel OnCloseClick", "click StartUpAD OnCloseClick");
     }
 
     // Runs the commands; returns what they printed (show), failing on a command error or a game exception.
