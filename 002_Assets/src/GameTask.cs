@@ -542,6 +542,10 @@ public class GameTask : MonoBehaviour
 				{
 					if (beginTime.DayOfWeek != from)
 						beginTime -= oneDay;
+				}
+				endTime = beginTime + new TimeSpan(23, 59, 59);
+				for (int i = 0; i < 7; i++)
+				{
 					if (endTime.DayOfWeek != end)
 						endTime += oneDay;
 				}
