@@ -106,7 +106,6 @@ public static class Scenes
         var rolePanel = scene.GetComponentInChildren<RolePanel>(true);
         rolePanel.propertyList = new[] { "Iron", "Magnet", "PhoenixSkill", "GorillaSkill", "RocketSkill" }
             .Select(k => (RolePanel.PropertyBlock)Fill(new RolePanel.PropertyBlock { key = k }, rolePanel.gameObject, 1, k + ".")).ToArray();
-        // labels that sit inside a part the code shows and hides
         var hall = (HallUI)ui.panels[1];
         Under(hall.lifeNormalBlock, hall.lifeCountLabel, hall.lifeRecoverTimeLabel);
         Under(hall.lifeInfiniteBlock, hall.lifeInfiniteTimeLabel);
@@ -118,6 +117,10 @@ public static class Scenes
         Under(petCell.buyPart.gameObject, petCell.buyCostIcon, petCell.buyCostValue);
         var propCell = prefabs.GetComponentInChildren<PropCell>(true);
         Under(propCell.countDot.gameObject, propCell.countNumber);
+        var rank = scene.GetComponentInChildren<RankPanel>(true);
+        Under(rank.NoListPanel, rank.bestScoreLabel, rank.fbReward, rank.avatarIcon);
+        Under(rank.fbReward.gameObject, rank.fbRewardIcon, rank.fbRewardCount);
+        Under(rank.ListPanel, rank.uiScrollView, rank.uiGrid);
         var days = scene.GetComponentInChildren<DailyRewardPanel>(true).table;
         for (int i = 0; i < Csv("Config/daily_reward").Count; i++)
         {
@@ -409,9 +412,10 @@ public static class Scenes
         return c;
     }
 
-    static void Under(GameObject part, params Component[] children)
+    // Parts the scene keeps inside a block that the code shows or hides.
+    static void Under(GameObject block, params Component[] parts)
     {
-        foreach (var c in children) c.transform.parent = part.transform;
+        foreach (var part in parts) part.transform.parent = block.transform;
     }
 
     static void Label(GameObject go, string text) => go.AddComponent<UILabel>().text = text;

@@ -233,7 +233,8 @@ public class HallTests
         Assert.Equal(new[] { true, true, true, false, false }, days.Take(5).Select(d => d.collectedOKSprite.enabled));
         Assert.True(days[3].cellButton.isEnabled);
 
-        TestGame.Do("click DailyRewardPanel OnButtonClick", "click DailyRewardPanel OnButtonClick", "click DailyRewardPanel OnCloseClick");
+        TestGame.Do("click DailyRewardPanel OnButtonClick", "click DailyRewardPanel OnButtonClick", "click DailyRewardPanel OnCloseClick",
+            "click StartUpAD OnCloseClick");
         Assert.Equal(1, GameData.playerData.GetPropCount(12));
         Assert.DoesNotContain("[DailyRewardPanel]", TestGame.Do("key Escape", "click CoverUI OnStartClick", "show"));
         Restart();
