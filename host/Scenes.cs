@@ -117,6 +117,7 @@ public static class Scenes
         Label(guide.coinGuide, "Jump through the coins to collect them");
         Label(guide.killGuide, "Jump into an enemy to knock it down");
         Label(guide.skillGuide, "Three of a kind give you a skill");
+        hud.propUsePanel.panel = hud.propUsePanel.gameObject.AddComponent<UIPanel>();  // Show/hide switch the panel's own object
 
         scene.SetActive(true);
     }
