@@ -135,10 +135,12 @@ public static class Scenes
         var mover = Add<PlayerBaseCtrl>(player);
         var move = mover.playerMove = mover.gameObject.AddComponent<PlayerMove>();
         mover.gameObject.AddComponent<ParabolaTween>();
+        // the left wall is at +x, as the units, the skills' landings and the roles' start jumps have it
+        (move.leftClimbX, move.rightClimbX, move.leftJumpX, move.rightJumpX) = (55, -55, 53, -53);
         // a jump takes about half a second (t runs from -1 to 1 at 4 a second) on a 12-unit arc
         move.jumpSpeedCurve = AnimationCurve.Linear(-1, 4, 1, 4);
         move.jumpCurve = new AnimationCurve(new Keyframe(-1, 0), new Keyframe(0, 12), new Keyframe(1, 0));
-        move.fallDownSpeedCurve = AnimationCurve.Linear(-1, -20, 1, 20);
+        move.fallDownSpeedCurve = AnimationCurve.Linear(-1, 20, 1, -20);  // a fall drifts to the middle
         Add<PlayerBodyCtrl>(player);
         var effect = Add<PlayerEffectCtrl>(player);
         Add<PlayerTail>(effect);
