@@ -222,7 +222,8 @@ public static class Scenes
             enemy.skillTag = part.Length > 1 ? part[1] + "Skill" : "";
             Trigger(go, 12, 12);
         }
-        if (unit is UnitCoin c) c.rotateAnimation = Anim(Child(go, "rotateAnimation"), "rotate").GetComponent<Animation>();
+        // a coin the magnet draws must outrun the world, which scrolls 100 a second and up to 1.5 times that
+        if (unit is UnitCoin c) (c.rotateAnimation, c.attractSpeed) = (Anim(Child(go, "rotateAnimation"), "rotate").GetComponent<Animation>(), 300);
         if (unit is UnitReward r) r.rewardList = new[] { "Shell", "Iron", "Magnet" }.Select(n => Child(go, n).transform).ToArray();
         if (unit is UnitSkillEffect s) s.effectList = new[] { "Phoenix", "GorillaLand", "GorillaJump", "Missile" }.Select(n => Child(go, n).transform).ToArray();
         return go;
