@@ -213,6 +213,8 @@ public static class Scenes
         var go = Child(prefabs, name);
         var unit = (UnitBase)AddTo(go, game.GetType(part[0]));
         go.transform.localPosition = unit is UnitCoinGroup ? Vector3.zero : new Vector3(unit is UnitSquirrel || unit is UnitShuriken ? 0 : 45, 220, 0);
+        unit.isLocal = !(unit is UnitBird);  // a bird flies in, hovers and dives by its own tween, not with the walls
+        if (unit is UnitBalcony b) b.shootY = 100;  // high enough for the bombs' arc to reach the other wall
         if (unit is UnitEnemy enemy)
         {
             bool pickup = unit is UnitCoin || unit is UnitReward;
