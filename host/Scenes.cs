@@ -243,7 +243,7 @@ public static class Scenes
             role.roleBody = role.animationManager.transform;
             Anim(role.roleBody.gameObject, "StartIdle", "StartJump", "Jump", "Run", "Fall", "Rocket", "Fly", "Std", "Atk");
             role.roleCenter = Child(go, "roleCenter", 0, 8).transform;
-            role.petFollow = Child(go, "petFollow", -15, 25).transform;
+            role.petFollow = Child(go, "petFollow", 15, 25).transform;
             role.runBuffCenter = new Vector3(8.5f, 6.5f, -7);
             role.jumpBuffCenter = new Vector3(0, 8.5f, -7);
             role.boxManager = Add<PlayerBoxManager>(go, "boxes");
