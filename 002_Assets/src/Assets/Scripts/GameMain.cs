@@ -196,7 +196,7 @@ public class GameMain : MonoBehaviour {
 		gameScene.Hide(false);
 		gameScene.OnGameInit();
 
-		ui.PopPanelTo<HallUI>();
+		ui.PopPanelTo<HallUI>(false);
 	}
 
 	public void OnGameInitDone() {
