@@ -118,6 +118,7 @@ public static class Scenes
         Label(guide.killGuide, "Jump into an enemy to knock it down");
         Label(guide.skillGuide, "Three of a kind give you a skill");
         hud.propUsePanel.panel = hud.propUsePanel.gameObject.AddComponent<UIPanel>();  // Show/hide switch the panel's own object
+        foreach (GameUI part in new GameUI[] { hud.propUsePanel, hud.greenHandPanel }) part.transform.parent = hud.transform;  // HUD parts, gone with it
 
         scene.SetActive(true);
     }
