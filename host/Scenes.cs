@@ -132,6 +132,8 @@ public static class Scenes
         Label(guide.coinGuide, "Jump through the coins to collect them");
         Label(guide.killGuide, "Jump into an enemy to knock it down");
         Label(guide.skillGuide, "Three of a kind give you a skill");
+        hud.propUsePanel.panel = hud.propUsePanel.gameObject.AddComponent<UIPanel>();  // Show/hide switch the panel's own object
+        foreach (GameUI part in new GameUI[] { hud.propUsePanel, hud.greenHandPanel }) part.transform.parent = hud.transform;  // HUD parts, gone with it
 
         scene.SetActive(true);
     }
@@ -149,10 +151,12 @@ public static class Scenes
         var mover = Add<PlayerBaseCtrl>(player);
         var move = mover.playerMove = mover.gameObject.AddComponent<PlayerMove>();
         mover.gameObject.AddComponent<ParabolaTween>();
+        // the left wall is at +x, as the units, the skills' landings and the roles' start jumps have it
+        (move.leftClimbX, move.rightClimbX, move.leftJumpX, move.rightJumpX) = (55, -55, 53, -53);
         // a jump takes about half a second (t runs from -1 to 1 at 4 a second) on a 12-unit arc
         move.jumpSpeedCurve = AnimationCurve.Linear(-1, 4, 1, 4);
         move.jumpCurve = new AnimationCurve(new Keyframe(-1, 0), new Keyframe(0, 12), new Keyframe(1, 0));
-        move.fallDownSpeedCurve = AnimationCurve.Linear(-1, -20, 1, 20);
+        move.fallDownSpeedCurve = AnimationCurve.Linear(-1, 20, 1, -20);  // a fall drifts to the middle
         Add<PlayerBodyCtrl>(player);
         var effect = Add<PlayerEffectCtrl>(player);
         Add<PlayerTail>(effect);
@@ -225,6 +229,8 @@ public static class Scenes
         var go = Child(prefabs, name);
         var unit = (UnitBase)AddTo(go, game.GetType(part[0]));
         go.transform.localPosition = unit is UnitCoinGroup ? Vector3.zero : new Vector3(unit is UnitSquirrel || unit is UnitShuriken ? 0 : 45, 220, 0);
+        unit.isLocal = !(unit is UnitBird);  // a bird flies in, hovers and dives by its own tween, not with the walls
+        if (unit is UnitBalcony b) b.shootY = 100;  // high enough for the bombs' arc to reach the other wall
         if (unit is UnitEnemy enemy)
         {
             bool pickup = unit is UnitCoin || unit is UnitReward;
@@ -234,7 +240,8 @@ public static class Scenes
             enemy.skillTag = part.Length > 1 ? part[1] + "Skill" : "";
             Trigger(go, 12, 12);
         }
-        if (unit is UnitCoin c) c.rotateAnimation = Anim(Child(go, "rotateAnimation"), "rotate").GetComponent<Animation>();
+        // a coin the magnet draws must outrun the world, which scrolls 100 a second and up to 1.5 times that
+        if (unit is UnitCoin c) (c.rotateAnimation, c.attractSpeed) = (Anim(Child(go, "rotateAnimation"), "rotate").GetComponent<Animation>(), 300);
         if (unit is UnitReward r) r.rewardList = new[] { "Shell", "Iron", "Magnet" }.Select(n => Child(go, n).transform).ToArray();
         if (unit is UnitSkillEffect s) s.effectList = new[] { "Phoenix", "GorillaLand", "GorillaJump", "Missile" }.Select(n => Child(go, n).transform).ToArray();
         return go;
@@ -252,7 +259,7 @@ public static class Scenes
             role.roleBody = role.animationManager.transform;
             Anim(role.roleBody.gameObject, "StartIdle", "StartJump", "Jump", "Run", "Fall", "Rocket", "Fly", "Std", "Atk");
             role.roleCenter = Child(go, "roleCenter", 0, 8).transform;
-            role.petFollow = Child(go, "petFollow", -15, 25).transform;
+            role.petFollow = Child(go, "petFollow", 15, 25).transform;
             role.runBuffCenter = new Vector3(8.5f, 6.5f, -7);
             role.jumpBuffCenter = new Vector3(0, 8.5f, -7);
             role.boxManager = Add<PlayerBoxManager>(go, "boxes");
