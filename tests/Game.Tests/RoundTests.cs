@@ -294,11 +294,22 @@ public class RoundTests
     }
 
     [Fact]
+    public void ARoundAfterAReturnDuringAReviveCoolDownStartsAtZeroAndGetsItsRulesEnemiesAgain()
+    {
+        Round(Best, false);
+        Fall();
+        TestGame.Do("click RevivePanel OnVideoADReviveGame", "frames 200", "key Escape", "click PausePanel OnReturnClick");
+        Assert.Contains("distanceNumber: 0\n", TestGame.Do("click HallUI OnReadyClick", "click HallUI OnStartGameClick", "show"));
+        Until(() => Player.status == Status.FallDown);   // no input: an enemy comes
+    }
+
+    [Fact]
     public void AFallOffersTheEndDashPropsTheReviveDashGoesOnAndTheDeathDashFallsAtItsEnd()
     {
         Round(Best + ",\"propDeathDashCount\":1,\"propReviveCount\":1");
         Fall();
         Assert.Equal((15, 11), (Hud.propUsePanel.data.itemA, Hud.propUsePanel.data.itemB));
+        Assert.DoesNotContain("AdditionLabel", TestGame.Do("show"));
         TestGame.Do("click PropUsePanel OnPropBClick");
         Assert.True(Player.inSkill && Dashing);
         Revived();

@@ -213,6 +213,7 @@ public class RuntimeData
     public void ResetScore()
     {
         _distanceScore = 0;
+        _distance = 0;
         _performanceScore = 0;
 
         isBestScore = false;

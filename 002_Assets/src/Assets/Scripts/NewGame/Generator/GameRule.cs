@@ -116,6 +116,7 @@ public class GameRule : MonoBehaviour
 
         isInBonus = false;
         isInGreenHand = false;
+        isInCoolDown = false;
 
         commonTimeStamp = GameTime.time;
         CoinGroup.Instance.OnGameInit();
