@@ -105,12 +105,16 @@ public static class Scenes
         shop.diamondPanel.buyType = GameConfig.TradeType.Diamond;
         var rolePanel = scene.GetComponentInChildren<RolePanel>(true);
         rolePanel.propertyList = new[] { "Iron", "Magnet", "PhoenixSkill", "GorillaSkill", "RocketSkill" }
-            .Select(k => (RolePanel.PropertyBlock)Fill(new RolePanel.PropertyBlock { key = k }, rolePanel.gameObject, 1, k + ".")).ToArray();
+            .Select(k => (RolePanel.PropertyBlock)Fill(new RolePanel.PropertyBlock { key = k }, rolePanel.roleSelectPart, 1, k + ".")).ToArray();
         var hall = (HallUI)ui.panels[1];
         Under(hall.lifeNormalBlock, hall.lifeCountLabel, hall.lifeRecoverTimeLabel);
         Under(hall.lifeInfiniteBlock, hall.lifeInfiniteTimeLabel);
         Under(rolePanel.upgradePart.gameObject, rolePanel.upgradeCostIcon, rolePanel.upgradeCostLabel);
         Under(rolePanel.lockedPart, rolePanel.lockedCostIcon, rolePanel.lockedCostValue);
+        Under(rolePanel.roleSelectPart, rolePanel.levelLabel, rolePanel.nameLable, rolePanel.normalPart.transform, rolePanel.upgradePart,
+            rolePanel.lvMaxPart, rolePanel.lockedPart.transform, rolePanel.onSaleBlock);
+        Under(rolePanel.roleSelectPart, rolePanel.additionDesc);
+        Under(rolePanel.roleSelectPart, rolePanel.additionLabel);
         var setting = scene.GetComponentInChildren<SettingPanel>(true);
         Under(setting.fbReward, setting.fbRewardIcon, setting.fbRewardLabel);
         var petCell = prefabs.GetComponentInChildren<PetCell>(true);
@@ -133,6 +137,7 @@ public static class Scenes
         Label(guide.killGuide, "Jump into an enemy to knock it down");
         Label(guide.skillGuide, "Three of a kind give you a skill");
         hud.propUsePanel.panel = hud.propUsePanel.gameObject.AddComponent<UIPanel>();  // Show/hide switch the panel's own object
+        Under(hud.propUsePanel.additionPanel.gameObject, hud.propUsePanel.scoreAdditionLabel, hud.propUsePanel.coinAdditionLabel);
         foreach (GameUI part in new GameUI[] { hud.propUsePanel, hud.greenHandPanel }) part.transform.parent = hud.transform;  // HUD parts, gone with it
 
         scene.SetActive(true);

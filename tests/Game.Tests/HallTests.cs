@@ -151,8 +151,8 @@ public class HallTests
     {
         TestGame.StartInHall();
 
-        string box = TestGame.Do("click HallUI OpenRoleSelector", "click RolePanel PreviousRole", "click RolePanel PreviousRole",
-            "click RolePanel BuyRole", "show");
+        Assert.Contains("[RolePanel]\ncoins", TestGame.Do("click HallUI OpenRoleSelector", "click RolePanel PreviousRole", "show"));  // coming soon
+        string box = TestGame.Do("click RolePanel PreviousRole", "click RolePanel BuyRole", "show");
         Assert.Contains("nameLable: Wolverine", box);
         Assert.Contains("diamondNeedLabel: 180", box);
 
