@@ -1,7 +1,7 @@
 // Stand-in for Unity's Application and Debug. persistentDataPath comes from GAME_SAVE_DIR unless set; OpenURL is
 // recorded in openedURLs; LoadLevelAsync calls levelLoader (set by the host) when its operation completes;
-// Quit sends OnApplicationQuit and sets quitRequested. Debug writes to Debug.log (stderr by default) and keeps
-// the exceptions caught from game callbacks in Debug.exceptions.
+// Quit sends OnApplicationQuit and sets quitRequested; the platform is Android, the device the host stands in for.
+// Debug writes to Debug.log (stderr by default) and keeps the exceptions caught from game callbacks in Debug.exceptions.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +27,7 @@ public static class Application
     public static int loadedLevel { get; private set; }
     public static int targetFrameRate = -1;
     public static bool isPlaying => true;
+    public static RuntimePlatform platform => RuntimePlatform.Android;
     public static bool quitRequested { get; private set; }
 
     public static void OpenURL(string url) => openedURLs.Add(url);
@@ -44,6 +45,8 @@ public static class Application
     }
     internal static void Reset() { openedURLs.Clear(); quitRequested = false; loadedLevel = 0; }
 }
+
+public enum RuntimePlatform { Android = 11 }
 
 public static class Debug
 {

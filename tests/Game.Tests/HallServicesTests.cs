@@ -220,7 +220,8 @@ public class HallServicesTests : IDisposable
         Assert.Equal(new[] { 103, 105, 106 }, mail());
 
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        ServerEvents("", "{\"id\":7,\"type\":11,\"begin_time\":" + (now - 60) + ",\"end_time\":" + (now + 60) + ",\"data\":[]},"
+        ServerEvents("", "{\"id\":5,\"type\":2,\"data\":null},{\"id\":6,\"type\":3,\"data\":null},"
+            + "{\"id\":7,\"type\":11,\"begin_time\":" + (now - 60) + ",\"end_time\":" + (now + 60) + ",\"data\":[]},"
             + "{\"id\":8,\"type\":11,\"begin_time\":" + (now + 60) + ",\"end_time\":" + (now + 120) + ",\"data\":[]}");
         Assert.Equal(new[] { 7 }, GameMain.mail.EventList.Select(e => e.id));
     }
@@ -268,6 +269,9 @@ public class HallServicesTests : IDisposable
         Assert.Contains("\"to\": \"20002\"", File.ReadAllText(store));
         Assert.False(Panel<RankPanel>().GetComponentsInChildren<RankCell>()[2].sendLifeButton.isEnabled);
         Assert.True(Panel<RankPanel>().GetComponentsInChildren<RankCell>()[0].sendLifeButton.isEnabled);
+        FBResult asked = null;
+        GameMain.fb.AskForObjectFromFriends("life", new[] { "20001" }, result => asked = result);
+        Assert.True(asked != null && string.IsNullOrEmpty(asked.Error));
 
         GameMain.fb.Logout();
         TestGame.Do("click RankPanel ConnectFacebook");

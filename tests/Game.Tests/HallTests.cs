@@ -35,7 +35,7 @@ public class HallTests
     [Fact]
     public void RolePanelBrowsesBuysUpgradesAndSelectsARoleTheHallStillShowsAfterARestart()
     {
-        TestGame.StartInHall(",\"coinCount\":5400");
+        TestGame.StartInHall(",\"coinCount\":5400,\"roles\":null");
 
         string storm = TestGame.Do("click HallUI OpenRoleSelector", "click RolePanel NextRole", "click RolePanel NextRole", "show");
         Assert.Contains("lockedPart/lockedCostValue: 7,500", storm);
@@ -127,10 +127,18 @@ public class HallTests
     public void NeedMoreCoinBoxBuysTheMissingCoinsWithDiamondsAndRetriesOverTheRolePanel()
     {
         TestGame.StartInHall();
+        UISprite icon = new GameObject("icon").AddComponent<UISprite>();
+        icon.transform.parent = UIController.Instance.GetUIScript<NeedMoreCoinBox>().contentCenter.transform;
+        icon.transform.localPosition = new Vector3(400, 0, 0);
+        UILabel iconLabel = new GameObject("iconLabel").AddComponent<UILabel>();
+        iconLabel.transform.parent = icon.transform;
+        iconLabel.transform.localPosition = Vector3.zero;
 
         string box = TestGame.Do("click HallUI OpenRoleSelector", "click RolePanel UpgradeRole", "show");
         Assert.Contains("coinNeedLabel: 100", box);
         Assert.Contains("diamondCostLabel: 1", box);
+        Assert.NotEqual(400, icon.transform.localPosition.x);
+        Assert.Equal(Vector3.zero, iconLabel.transform.localPosition);
 
         string after = TestGame.Do("click NeedMoreCoinBox OnBuyClick", "show");
         Assert.DoesNotContain("[NeedMoreCoinBox]", after);

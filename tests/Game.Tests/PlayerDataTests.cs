@@ -20,5 +20,10 @@ public class PlayerDataTests
 
         Assert.Equal(200, player.coinCount);
         Assert.Equal(200, PlayerData.LoadFromLocal().coinCount);
+
+        player.ClearLocalData();
+        player.SaveToLocal();
+        Assert.Equal(0, player.coinCount);
+        Assert.Equal(0, PlayerData.LoadFromLocal().coinCount);
     }
 }

@@ -50,6 +50,7 @@ public class GameRole : MonoBehaviour
     {
         if (me.roles == null || me.roles.Count <= 0)
         {
+            me.roles = new Dictionary<string, int>();
             me.selectedRole = 0;
             for (int i = 0; i < role.roleDatas.Count; i++)
             {

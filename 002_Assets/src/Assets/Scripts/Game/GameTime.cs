@@ -147,6 +147,7 @@ public static class GameTime
         unityTimeScale = 1;
 
         _gamePause = false;
+        _skillPause = false;
         _unityGamePause = false;
         _timeScale = 1.0f;
         _gameTimeScale = 1.0f;

@@ -224,7 +224,7 @@ public class GameMail : MonoBehaviour {
 				// remove unlocked role
 				List<GameRole.Data> roleList = GameMain.role.roleList;
 				for(int j=0; j<roleList.Count; j++) {
-					if(!roleList[j].isLocked) {
+					if(roleOnSale != null && !roleList[j].isLocked) {
 						roleOnSale.RemoveAll(new Predicate<OnSaleData>((OnSaleData x) => {
 							return x.id == roleList[j].id;
 						}));
@@ -240,7 +240,7 @@ public class GameMail : MonoBehaviour {
 				List<OnSaleData> petOnSale = ParseOnSaleData(data["data"], OnSaleData.Type.Pet);
 				List<GamePet.Data> petList = GameMain.pet.petList;
 				for(int j=0; j<petList.Count; j++) {
-					if(!petList[j].isLocked) {
+					if(petOnSale != null && !petList[j].isLocked) {
 						petOnSale.RemoveAll(new Predicate<OnSaleData>((OnSaleData x) => {
 							return x.id == petList[j].id;
 						}));

@@ -130,8 +130,12 @@ public class GameConfig
         reviveCostValueList.Clear ();
         sArray = reviveCostValue.Split (new char[]{ '#' });
         for (int i = 0; i < sArray.Length; i++) {
-            int val = GameUtils.ParseIntArg (sArray, i, 300);
+            int val = GameUtils.ParseIntArg (sArray, i, 20);
             reviveCostValueList.Add (val);
+        }
+
+        if (Application.platform != RuntimePlatform.Android) {
+            return;
         }
 
         using (AndroidJavaClass jo = new AndroidJavaClass ("com.dh.hero.UnityBridge")) {

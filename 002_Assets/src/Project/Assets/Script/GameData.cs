@@ -344,7 +344,11 @@ public class PlayerData
     public void ClearLocalData()
     {
         GameUtils.SaveUserData("player", string.Empty);
-        LoadFromLocal();
+        PlayerData fresh = LoadFromLocal();
+        foreach (System.Reflection.FieldInfo field in typeof(PlayerData).GetFields())
+        {
+            field.SetValue(this, field.GetValue(fresh));
+        }
     }
 
     public static PlayerData LoadFromLocal()

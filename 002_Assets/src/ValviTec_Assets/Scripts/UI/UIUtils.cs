@@ -106,7 +106,10 @@ public class UIUtils
         Vector3 offset = new Vector3(-boundWidgets.center.x, 0, 0);
         for (int i = 0; i < widgets.Length; i++)
         {
-            if (widgets[i].gameObject != parent.gameObject)
+            // a widget inside another of the widgets moves with it
+            Transform t = widgets[i].cachedTransform;
+            bool nested = System.Array.Exists(widgets, w => w != widgets[i] && w != parent && t.IsChildOf(w.cachedTransform));
+            if (widgets[i].gameObject != parent.gameObject && !nested)
                 widgets[i].cachedTransform.localPosition += offset;
         }
     }

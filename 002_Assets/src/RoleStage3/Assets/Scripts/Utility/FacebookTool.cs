@@ -461,6 +461,11 @@ public class FacebookTool : MonoBehaviour
                 {
                     Debug.Log(ret.Text);
                 }
+
+                if (callback != null)
+                {
+                    callback(ret);
+                }
             }
         );
     }

@@ -88,6 +88,7 @@ public class PlayerBuffManager : MonoBehaviour {
     public bool inShell {
         get { return _inShell; }
         set {
+            if (_inShell == value) return;
             _inShell = value;
             if (buffShell) {
                 if (_inShell)
