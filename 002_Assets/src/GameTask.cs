@@ -93,7 +93,7 @@ public class GameTask : MonoBehaviour
 
 	public int totalTaskCount
 	{
-		get { return _normalTask.Count + _dailyTask.Count; }
+		get { return _normalTask.Count + _dailyTask.Count + _eventTask.Count; }
 	}
 
 	private Comparison<Data> compFunc;
@@ -485,15 +485,15 @@ public class GameTask : MonoBehaviour
 			if (taskData.isCollected)
 				continue;
 
-			//statistics all task finished state
-			if (taskData.isFinished)
-				_eventTaskFinished++;
-
-
 			string timeInterval = GameUtils.GetStringValue(child, "time_interval", string.Empty);
 			TimeInterval time = ParseTimeInfo(timeInterval);
 			if (!GameUtils.IsNowInTimeInterval(time))
 				continue;
+
+			//statistics all task finished state
+			if (taskData.isFinished)
+				_eventTaskFinished++;
+
 			taskData.timeInterval = time;
 
 

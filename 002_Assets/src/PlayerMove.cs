@@ -132,7 +132,7 @@ public class PlayerMove : MonoBehaviour
 
 			playerTrans.localPosition = moveTargetRight;
 			
-			if(nextTimeRight >= 0.9f){
+			if(nextTimeRight >= 1f){
 				player.OnMoveDone("rightJump");
 			}
 			break;

@@ -22,7 +22,7 @@ public class PetMove : MonoBehaviour {
         }
 	}
 	public void OnGameInit () {
-        transform.position = defaultPosition;
+        petTransform.position = defaultPosition;
         nowVelocity = Vector3.zero;
     }
 	public void OnUpdate ()

@@ -360,12 +360,13 @@ public class TrailRenderEx : MonoBehaviour
                 lerp *= Mathf.Clamp01(this.length / this.trailLength);
             }
             Vector3 currPos = this.trailNodes.CatmullRom(lerp);
-            Vector3 upDir = Vector3.one;
-            if (i != 0)
+            if (i == 0)
             {
-                upDir = Vector3.Cross(perPos - currPos, cameraTrans.position - currPos);
-                upDir = upDir.normalized;
+                // the head takes the direction of its first section
+                perPos = currPos * 2 - this.trailNodes.CatmullRom(lerp + 1.0f / this.section);
             }
+            Vector3 upDir = Vector3.Cross(perPos - currPos, cameraTrans.position - currPos);
+            upDir = upDir.normalized;
             UpdateMeshSection(i, lerp, currPos, upDir);
             perPos = currPos;
         }
