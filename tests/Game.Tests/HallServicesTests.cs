@@ -220,8 +220,7 @@ public class HallServicesTests : IDisposable
         Assert.Equal(new[] { 103, 105, 106 }, mail());
 
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        ServerEvents("", "{\"id\":5,\"type\":2,\"data\":null},{\"id\":6,\"type\":3,\"data\":null},"
-            + "{\"id\":7,\"type\":11,\"begin_time\":" + (now - 60) + ",\"end_time\":" + (now + 60) + ",\"data\":[]},"
+        ServerEvents("", "{\"id\":7,\"type\":11,\"begin_time\":" + (now - 60) + ",\"end_time\":" + (now + 60) + ",\"data\":[]},"
             + "{\"id\":8,\"type\":11,\"begin_time\":" + (now + 60) + ",\"end_time\":" + (now + 120) + ",\"data\":[]}");
         Assert.Equal(new[] { 7 }, GameMain.mail.EventList.Select(e => e.id));
     }

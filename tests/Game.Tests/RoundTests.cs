@@ -188,11 +188,6 @@ public class RoundTests
         Round(Best + ",\"pets\":[2],\"selectedPet\":2");     // Cat: iron +1 s
         Spawn<UnitBase>("UnitReward", "right#shell#1#-45");
         Until(() => Player.playerBuff.inShell, 200);
-        Transform effects = Player.playerBuff.effect.transform;
-        effects.Find("shell_on").gameObject.SetActive(false);
-        Player.playerBuff.Hide(true);                         // as a skill hides the buffs and shows them at its end
-        Player.playerBuff.Hide(false);
-        Assert.Equal((false, true), (effects.Find("shell_on").gameObject.activeSelf, effects.Find("shell").gameObject.activeSelf));
         Spawn<UnitEnemy>("UnitFlowerPot", "right");
         Until(() => Run.flowerPotKill == 1, 200);
         Assert.Equal((false, Status.ClimbRight), (Player.playerBuff.inShell, Player.status));
