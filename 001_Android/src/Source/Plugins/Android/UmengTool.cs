@@ -2,9 +2,9 @@ using UnityEngine;
 
 
 
-namespace WelraZo
+namespace Umeng
 {
-	public class WeldeDorTool
+	public class UmengTool
 	{
 		private const string version = "1.3";
 		public static void Init(object mobclickAgent)
