@@ -137,8 +137,8 @@ public class PlayerMove : MonoBehaviour
 			}
 			break;
 		case PlayerMoveStatus.FallDown:
-			Vector3 moveTargetLeft2 = playerTrans.localPosition;
-			if(moveTargetLeft2.x < 0){
+			Vector3 fallPosition = playerTrans.localPosition;
+			if(fallPosition.x < 0){
 				playerTrans.localScale = leftClimbScale;
 			}else{
 				playerTrans.localScale = rightClimbScale;
@@ -146,7 +146,7 @@ public class PlayerMove : MonoBehaviour
 
 			if(parabolaTween){
 				parabolaTween.target = playerTrans;
-				parabolaTween.startSpeed.x = fallDownSpeedCurve.Evaluate(moveTargetLeft2.x / leftClimbX);
+				parabolaTween.startSpeed.x = fallDownSpeedCurve.Evaluate(fallPosition.x / leftClimbX);
 				parabolaTween.startSpeed.y = 0f;
 
 				parabolaTween.Init();

@@ -44,22 +44,22 @@ public class GameShop : MonoBehaviour
     {
         shopList.Clear();
         List<GameMail.OnSaleData> mails = GameMain.mail.OnSaleList;
-        List<GameConfig_Shop.Data> rateData = GameData.gameConfig.shop.ShopDatas;
-        for (int i = 0; i < rateData.Count; i++)
+        List<GameConfig_Shop.Data> shopDatas = GameData.gameConfig.shop.ShopDatas;
+        for (int i = 0; i < shopDatas.Count; i++)
         {
-            switch (rateData[i].buyType)
+            switch (shopDatas[i].buyType)
             {
                 case GameConfig.TradeType.Diamond:
                 case GameConfig.TradeType.Coin:
                     {
                         GameShop.Data newData = new GameShop.Data();
-                        newData.id = rateData[i].id;
-                        newData.buyType = rateData[i].buyType;
-                        newData.buyValue = rateData[i].buyValue;
-                        newData.costType = rateData[i].costType;
-                        newData.costValue = rateData[i].costValue;
-                        newData.descKey = rateData[i].descKey;
-                        newData.icon = rateData[i].icon;
+                        newData.id = shopDatas[i].id;
+                        newData.buyType = shopDatas[i].buyType;
+                        newData.buyValue = shopDatas[i].buyValue;
+                        newData.costType = shopDatas[i].costType;
+                        newData.costValue = shopDatas[i].costValue;
+                        newData.descKey = shopDatas[i].descKey;
+                        newData.icon = shopDatas[i].icon;
                         if (mails != null)
                         {
                             GameMail.OnSaleData sale = mails.Find(x => x.type == GameMail.OnSaleData.Type.Shop && x.id == newData.id);
@@ -75,11 +75,11 @@ public class GameShop : MonoBehaviour
                 case GameConfig.TradeType.Life:
                     {
                         GameShop.Data newData = new GameShop.Data();
-                        newData.id = rateData[i].id;
-                        newData.buyType = rateData[i].buyType;
-                        newData.buyValue = rateData[i].buyValue;
-                        newData.costType = rateData[i].costType;
-                        newData.costValue = rateData[i].costValue;
+                        newData.id = shopDatas[i].id;
+                        newData.buyType = shopDatas[i].buyType;
+                        newData.buyValue = shopDatas[i].buyValue;
+                        newData.costType = shopDatas[i].costType;
+                        newData.costValue = shopDatas[i].costValue;
                         if (mails != null)
                         {
                             GameMail.OnSaleData sale = mails.Find(x => x.type == GameMail.OnSaleData.Type.Shop && x.id == newData.id);

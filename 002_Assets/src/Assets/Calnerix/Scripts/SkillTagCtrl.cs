@@ -11,10 +11,10 @@ public class SkillTagCtrl : MonoBehaviour {
 		Stop ();
 	}
 
-	public void SetSprite(string tag){
+	public void SetSprite(string spriteName){
 		if (sprite == null)
 			return;
-		sprite.spriteName = tag;
+		sprite.spriteName = spriteName;
 	}
 
 	public void Hide(bool isHide){

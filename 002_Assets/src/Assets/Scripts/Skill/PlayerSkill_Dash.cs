@@ -186,11 +186,11 @@ public class PlayerSkill_Dash : PlayerSkillBase {
             case SkillStep.MissileLanding:
 
                 passTime += GameTime.deltaTime;
-                Vector3 lingerPosition = playerTrans.localPosition;
-                lingerPosition = Vector3.SmoothDamp(lingerPosition, targetPos, ref nowVelocity, landSmoothTime, landMaxSpeed);
-                playerTrans.localPosition = lingerPosition;
-                Vector3 lingerDifference = targetPos - lingerPosition;
-                if (lingerDifference.magnitude < 5f) {
+                Vector3 landPosition = playerTrans.localPosition;
+                landPosition = Vector3.SmoothDamp(landPosition, targetPos, ref nowVelocity, landSmoothTime, landMaxSpeed);
+                playerTrans.localPosition = landPosition;
+                Vector3 landDifference = targetPos - landPosition;
+                if (landDifference.magnitude < 5f) {
                     step = SkillStep.SkillEnd;
                 }
                 goto case SkillStep.MissileRotate;

@@ -82,7 +82,7 @@ public class ShopPanel : GameUI
 			box.callback = callback;
 			//计算大致钻石花费
 			int lessDiamondCost = 0;
-			int MoreDiamondCost = 0; 
+			int lessCoinBuy = 0; 
 			float avgPrice = 0;
 			var shplist = GameShop.Instance.ShopList;
 			for(int i=0; i<shplist.Count; i++)
@@ -99,7 +99,7 @@ public class ShopPanel : GameUI
 						}
 						else
 						{
-							avgPrice = Mathf.Lerp(lessDiamondCost / (float)MoreDiamondCost ,cost / (float)buy ,(needValue - MoreDiamondCost) / (float)(buy - MoreDiamondCost));
+							avgPrice = Mathf.Lerp(lessDiamondCost / (float)lessCoinBuy ,cost / (float)buy ,(needValue - lessCoinBuy) / (float)(buy - lessCoinBuy));
 						}
 						break;
 					}
@@ -107,7 +107,7 @@ public class ShopPanel : GameUI
 					{
 						avgPrice = (float)cost / buy;
 						lessDiamondCost = cost;
-						MoreDiamondCost = buy;
+						lessCoinBuy = buy;
 					}
 				}
 			}			

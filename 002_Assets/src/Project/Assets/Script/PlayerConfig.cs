@@ -37,12 +37,12 @@ public class PlayerConfig
 
     public static PlayerConfig Deserialize(string data)
     {
-        PlayerConfig playerData = LitJson.JsonMapper.ToObject<PlayerConfig>(data);
-        if (null == playerData)
+        PlayerConfig playerConfig = LitJson.JsonMapper.ToObject<PlayerConfig>(data);
+        if (null == playerConfig)
         {
-            playerData = new PlayerConfig();
+            playerConfig = new PlayerConfig();
         }
-        return playerData;
+        return playerConfig;
     }
 
     public void Init()

@@ -152,14 +152,14 @@ internal class TronTrailNodes
         int size = this.count - 1;
         int p = Mathf.Min(Mathf.FloorToInt(t * size), size - 1);
         float lt = t * size - p;
-        Vector3 c28 = this[0].point * 2f - this[1].point;
-        Vector3 c29 = this[size].point * 2f - this[size - 1].point;
+        Vector3 beforeFirst = this[0].point * 2f - this[1].point;
+        Vector3 afterLast = this[size].point * 2f - this[size - 1].point;
         p--;
-        Vector3 c31 = (p >= 0) ? this[p].point : c28;
-        Vector3 c32 = this[p + 1].point;
-        Vector3 c33 = this[p + 2].point;
-        Vector3 c34 = (p + 3 > size) ? c29 : this[p + 3].point;
-        return 0.5f * ((-c31 + 3f * c32 - 3f * c33 + c34) * (lt * lt * lt) + (2f * c31 - 5f * c32 + 4f * c33 - c34) * (lt * lt) + (-c31 + c33) * lt + 2f * c32);
+        Vector3 p0 = (p >= 0) ? this[p].point : beforeFirst;
+        Vector3 p1 = this[p + 1].point;
+        Vector3 p2 = this[p + 2].point;
+        Vector3 p3 = (p + 3 > size) ? afterLast : this[p + 3].point;
+        return 0.5f * ((-p0 + 3f * p1 - 3f * p2 + p3) * (lt * lt * lt) + (2f * p0 - 5f * p1 + 4f * p2 - p3) * (lt * lt) + (-p0 + p2) * lt + 2f * p1);
     }
 }
 
