@@ -121,23 +121,23 @@ public class GameTask : MonoBehaviour
 
 		gameEvent.RegisterEvent("GameEnd", () =>
 			{
-				RefreshTaskStatus(1);
+				RefreshTaskStatus((int)GameConfig_TaskTarget.RefreshMask.GameEnd);
 			});
 		gameEvent.RegisterEvent("TaskChanged", () =>
 			{
-				RefreshTaskStatus(8);
+				RefreshTaskStatus((int)GameConfig_TaskTarget.RefreshMask.TaskChange);
 			});
 		gameEvent.RegisterEvent("FBStatusChanged", () =>
 			{
-				RefreshTaskStatus(16);
+				RefreshTaskStatus((int)GameConfig_TaskTarget.RefreshMask.FBEvent);
 			});
 		gameEvent.RegisterEvent("RoleAndPetStatusChanged", () =>
 			{
-				RefreshTaskStatus(4);
+				RefreshTaskStatus((int)GameConfig_TaskTarget.RefreshMask.RoleAndPetEvent);
 			});
 		gameEvent.RegisterEvent("PurchaseInShop", () =>
 			{
-				RefreshTaskStatus(2);
+				RefreshTaskStatus((int)GameConfig_TaskTarget.RefreshMask.ShopEvent);
 			});
 
 		events = GameData.eventData;

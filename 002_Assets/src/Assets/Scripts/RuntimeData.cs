@@ -330,25 +330,25 @@ public class RuntimeData
     {
         switch (propID)
         {
-            case 13:
+            case (int)GameConfig_Prop.PropType.StartDashShort:
                 dashDistance = GameData.gameConfig.propStartDash1Distance;
                 isReviveDash = false;
                 isDieAfterDash = false;
                 dash1Use = true;
                 break;
-            case 14:
+            case (int)GameConfig_Prop.PropType.StartDashLong:
                 dashDistance = GameData.gameConfig.propStartDash2Distance;
                 isReviveDash = false;
                 isDieAfterDash = false;
                 dash2Use = true;
                 break;
-            case 15:
+            case (int)GameConfig_Prop.PropType.DeathDash:
                 dashDistance = GameData.gameConfig.propDeathDashDistance;
                 isReviveDash = true;
                 isDieAfterDash =true;
                 deathDashUse = true;
                 break;
-            case 11:
+            case (int)GameConfig_Prop.PropType.Revive:
                 dashDistance = GameData.gameConfig.propReviveDashDistance;
                 isReviveDash = true;
                 isDieAfterDash = false;

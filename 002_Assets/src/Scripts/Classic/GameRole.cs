@@ -55,7 +55,7 @@ public class GameRole : MonoBehaviour
             for (int i = 0; i < role.roleDatas.Count; i++)
             {
                 int roleId = role.roleDatas[i].id;
-                if (roleId >= 500)
+                if (roleId >= (int)GameConfig_Role.RoleType.RoleIDMax)
                     continue;
                 if (role.roleDatas[i].isNeedBuy)
                     continue;
@@ -72,7 +72,7 @@ public class GameRole : MonoBehaviour
         for (int i = 0; i < role.roleDatas.Count; i++)
         {
             GameConfig_Role.Data roleConfig = role.roleDatas[i];
-            if (roleConfig.id == 999)
+            if (roleConfig.id == (int)GameConfig_Role.RoleType.ComingSoon)
             {
                 GameRole.Data data = new GameRole.Data();
                 data.id = roleConfig.id;
@@ -152,7 +152,7 @@ public class GameRole : MonoBehaviour
 
     public void SelectedRole(int id)
     {
-        if (id >= 500)
+        if (id >= (int)GameConfig_Role.RoleType.RoleIDMax)
             return;
         
         GameRole.Data role = _roleList.Find((GameRole.Data data) =>  {
@@ -174,7 +174,7 @@ public class GameRole : MonoBehaviour
 
     public void UnlockRole(int id)
     {
-        if (id >= 500)
+        if (id >= (int)GameConfig_Role.RoleType.RoleIDMax)
             return;
         
         GameConfig_Role.Data roleConfig = role.roleDatas.Find((GameConfig_Role.Data data) => {
@@ -195,7 +195,7 @@ public class GameRole : MonoBehaviour
 
     public void UpgradeRole(GameRole.Data role)
     {
-        if (role.id >= 500)
+        if (role.id >= (int)GameConfig_Role.RoleType.RoleIDMax)
             return;
         
         if (role.isLocked)

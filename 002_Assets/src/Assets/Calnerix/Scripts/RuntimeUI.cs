@@ -335,14 +335,14 @@ public class RuntimeUI : GameUI {
 		PlayerData playerData = GameData.playerData;
 		GameConfig_Prop config = GameData.gameConfig.prop;
 		
-		int itemA = 13;
+		int itemA = (int)GameConfig_Prop.PropType.StartDashShort;
 		if (playerData.GetPropCount (itemA) > 0) {
 			data.itemA = itemA;
 			data.itemAIcon = config.GetIcon(itemA);
 		} else {
 			data.itemA = -1;
 		}
-		int itemB = 14;
+		int itemB = (int)GameConfig_Prop.PropType.StartDashLong;
 		if (playerData.GetPropCount (itemB) > 0) {
 			data.itemB = itemB;
 			data.itemBIcon = config.GetIcon(itemB);
@@ -367,14 +367,14 @@ public class RuntimeUI : GameUI {
 		GameConfig_Prop config = GameData.gameConfig.prop;
 		RuntimeData runtimeData = GameData.runtimeData;
 		
-		int itemA = 15;
+		int itemA = (int)GameConfig_Prop.PropType.DeathDash;
 		if (playerData.GetPropCount (itemA) > 0 && !runtimeData.deathDashUse) {
 			data.itemA = itemA;
 			data.itemAIcon = config.GetIcon(itemA);
 		} else {
 			data.itemA = -1;
 		}
-		int itemB = 11;
+		int itemB = (int)GameConfig_Prop.PropType.Revive;
 		if (playerData.GetPropCount (itemB) > 0 && !runtimeData.reviveUse) {
 			data.itemB = itemB;
 			data.itemBIcon = config.GetIcon(itemB);

@@ -466,9 +466,9 @@ public class GameMail : MonoBehaviour {
 		if(data.rewards == null) return;
 		for(int i=0; i<data.rewards.Count; i++) {
 			RewardData rd = data.rewards[i];
-			if(rd.rewardType < 10) {
+			if(rd.rewardType < (int)GameConfig.TradeType.PropBegin) {
 				me.Earn((GameConfig.TradeType)rd.rewardType, rd.rewardValue);
-				if(rd.rewardType == 2) {
+				if(rd.rewardType == (int)GameConfig.TradeType.Coin) {
 					GameMain.analytics.MailRewardCoin(rd.rewardValue);
 				}
 			} else {

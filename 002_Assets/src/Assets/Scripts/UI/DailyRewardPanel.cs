@@ -147,7 +147,7 @@ public class DailyRewardPanel : GameUI
 		}
 		playerdata.loginRewardGet = true;
 		playerdata.lastLoginRewardStamp = playerdata.lastLoginStamp;
-		if(rewardData.rewardType < 10)
+		if(rewardData.rewardType < (int)GameConfig.TradeType.PropBegin)
 		{
 			playerdata.Earn((GameConfig.TradeType)rewardData.rewardType ,rewardData.rewardValue);
 			if(rewardData.rewardType == (int)GameConfig.TradeType.Coin)

@@ -88,7 +88,7 @@ public class RolePanel : GameUI
 
         GameRole.Data data = roleList[showIndex];
 
-        if (data.id == 999)
+        if (data.id == (int)GameConfig_Role.RoleType.ComingSoon)
         {
             NGUITools.SetActive(roleSelectPart, false);
             NGUITools.SetActive(commingSoonPart, true);
@@ -152,28 +152,28 @@ public class RolePanel : GameUI
             additionDesc[0].enabled = true;
             additionLabel[0].enabled = true;
             additionDesc[0].color = lockedAdditionDescColor;
-            additionDesc[0].text = addition.GetDescription(2);
-            additionLabel[0].text = addition.GetAdditionLabel(2, data.scoreAddition) + " pre level";
+            additionDesc[0].text = addition.GetDescription((int)GameConfig_Addition.AdditionIDType.ScoreAddition);
+            additionLabel[0].text = addition.GetAdditionLabel((int)GameConfig_Addition.AdditionIDType.ScoreAddition, data.scoreAddition) + " pre level";
 
             additionDesc[1].enabled = true;
             additionLabel[1].enabled = true;
             additionDesc[1].color = lockedAdditionDescColor;
-            additionDesc[1].text = addition.GetDescription(1);
-            additionLabel[1].text = addition.GetAdditionLabel(1, data.coinAddition) + " pre level";
+            additionDesc[1].text = addition.GetDescription((int)GameConfig_Addition.AdditionIDType.CoinAddition);
+            additionLabel[1].text = addition.GetAdditionLabel((int)GameConfig_Addition.AdditionIDType.CoinAddition, data.coinAddition) + " pre level";
         }
         else
         {
             additionDesc[0].enabled = true;
             additionLabel[0].enabled = true;
             additionDesc[0].color = normalAdditionDescColor;
-            additionDesc[0].text = addition.GetDescription(2);
-            additionLabel[0].text = addition.GetAdditionLabel(2, data.scoreAddition);
+            additionDesc[0].text = addition.GetDescription((int)GameConfig_Addition.AdditionIDType.ScoreAddition);
+            additionLabel[0].text = addition.GetAdditionLabel((int)GameConfig_Addition.AdditionIDType.ScoreAddition, data.scoreAddition);
 
             additionDesc[1].enabled = true;
             additionLabel[1].enabled = true;
             additionDesc[1].color = normalAdditionDescColor;
-            additionDesc[1].text = addition.GetDescription(1);
-            additionLabel[1].text = addition.GetAdditionLabel(1, data.coinAddition);
+            additionDesc[1].text = addition.GetDescription((int)GameConfig_Addition.AdditionIDType.CoinAddition);
+            additionLabel[1].text = addition.GetAdditionLabel((int)GameConfig_Addition.AdditionIDType.CoinAddition, data.coinAddition);
         }
 
         NGUITools.SetActive(onSaleBlock.gameObject, false);

@@ -70,7 +70,7 @@ public class TaskCell : ListCell
 		
 		taskIcon.spriteName = _data.icon;
 		descriptionLabel.text = _data.desc;
-		if(_data.rewardType < 10)
+		if(_data.rewardType < (int)GameConfig.TradeType.PropBegin)
 		{
 			NGUITools.SetActive(rewardBlock ,true);
 			NGUITools.SetActive(propRewardBlock ,false);
@@ -134,7 +134,7 @@ public class TaskCell : ListCell
 		UIController ui = UIController.Instance;
 		PlayerData playerdata = GameData.playerData;
 		string iconImg = string.Empty;
-		if(_data.rewardType < 10)
+		if(_data.rewardType < (int)GameConfig.TradeType.PropBegin)
 		{
 			playerdata.Earn((GameConfig.TradeType)_data.rewardType, _data.rewardValue);
 			if(_data.rewardType == (int)GameConfig.TradeType.Coin)
