@@ -246,7 +246,7 @@ public class HallUI : GameUI
     }
     else
     {
-      var left = (float)(gameConfig.lifeGiftPackShowDuration - Convert.ToSingle(diffTime.TotalSeconds));
+      var left = gameConfig.lifeGiftPackShowDuration - Convert.ToSingle(diffTime.TotalSeconds);
       var t = Mathf.FloorToInt(left);
       lifeGiftPackTimeLabel.text = string.Format("{0:00}:{1:00}", t / 60, t % 60);
     }
@@ -282,7 +282,7 @@ public class HallUI : GameUI
       NGUITools.SetActive(lifeInfiniteBlock, true);
       NGUITools.SetActive(lifeNormalBlock, false);
       var startTime = new DateTime(me.lifeInfiniteTimeStamp, DateTimeKind.Utc);
-      var endTime = startTime.AddSeconds(me.lifeInfiniteDuration); ;
+      var endTime = startTime.AddSeconds(me.lifeInfiniteDuration);
       var nowTime = DateTime.UtcNow;
       if (endTime < nowTime)
       {

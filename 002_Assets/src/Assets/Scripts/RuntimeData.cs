@@ -72,7 +72,6 @@ public class RuntimeData
 
         GameRole.Data roleData = GameMain.role.selectedRoleData;
         GamePet.Data petData = GameMain.pet.selectedPetData;
-        GameConfig_Role.LvData roleLv = roleData.lvData;
 
         UpdateAdditionData((int)GameConfig_Addition.AdditionIDType.ScoreAddition, roleData.scoreAddition);
         UpdateAdditionData((int)GameConfig_Addition.AdditionIDType.CoinAddition, roleData.coinAddition);

@@ -159,7 +159,7 @@ public class CoinGroup : MonoBehaviour
 
         //返回音效
         lastHitSoundPlay = time;
-        int index = Mathf.Clamp(Mathf.FloorToInt(hitSoundLevel / (float)hitSoundChange), 1, hitSounds.Length);
+        int index = Mathf.Clamp(Mathf.FloorToInt(hitSoundLevel / hitSoundChange), 1, hitSounds.Length);
         return hitSounds[index - 1];
     }
 

@@ -377,8 +377,7 @@ public class GameMail : MonoBehaviour {
 
 	public Texture2D GetImage(string md5) {
 		ImageCache cache = ImageCache.Instance;
-		Texture2D texture = cache.GetCacheImage(md5 + ".jpg");
-		return texture;
+		return cache.GetCacheImage(md5 + ".jpg");
 	}
 
 	public void GetImage(string url, string md5, Action<Texture2D> callback) {

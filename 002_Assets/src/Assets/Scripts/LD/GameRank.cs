@@ -20,10 +20,8 @@ public class GameRank : MonoBehaviour {
 		me = GameData.playerData;
 		
 		// register events
-		EventManager e1 = GameController.Instance.gameEvent;
-		e1.RegisterEvent("GameEnd", RefreshRankData);
-		EventManager e2 = UIController.Instance.uiEvent;
-		e2.RegisterEvent("FBConnected", RefreshRankData);
+		GameController.Instance.gameEvent.RegisterEvent("GameEnd", RefreshRankData);
+		UIController.Instance.uiEvent.RegisterEvent("FBConnected", RefreshRankData);
 
 		// Update Data
 		UpdateRankList();

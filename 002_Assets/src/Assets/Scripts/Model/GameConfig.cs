@@ -160,8 +160,7 @@ public class GameConfig
     public static GameConfig LoadFromLocal ()
     {
         string jsonText = GameUtils.LoadDataFromFile ("Config/config", "json", false);
-        GameConfig config = JsonMapper.ToObject<GameConfig> (jsonText);
-        return config;
+        return JsonMapper.ToObject<GameConfig> (jsonText);
     }
 
     public static string GetCostIcon (TradeType type)

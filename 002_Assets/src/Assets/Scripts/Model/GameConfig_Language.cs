@@ -56,9 +56,7 @@ public class GameConfig_Language : ConfigBase
 
     public string ConvertString(object strObj)
     {
-        string str = Convert.ToString(strObj);
-
-        return str;
+        return Convert.ToString(strObj);
     }
 
     public string GetString(string key)

@@ -38,8 +38,7 @@ public class GameRuleData
     public static GameRuleData Load(string fileName)
     {
 		string str = GameUtils.LoadDataFromFile(fileName, "json", false);
-        GameRuleData data = JsonMapper.ToObject<GameRuleData>(str);
-        return data;
+        return JsonMapper.ToObject<GameRuleData>(str);
     }
 
     public class ScaleData

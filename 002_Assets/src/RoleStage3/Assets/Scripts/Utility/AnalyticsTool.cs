@@ -66,7 +66,7 @@ public class AnalyticsTool : MonoBehaviour
 
     public void TaskRewardCoin(int coin)
     {
-        Umeng.GA.Bonus((double)coin, Umeng.GA.BonusSource.Source4);
+        Umeng.GA.Bonus(coin, Umeng.GA.BonusSource.Source4);
     }
 
     public void TaskRewardItem(string itemKey, int amount)
@@ -76,7 +76,7 @@ public class AnalyticsTool : MonoBehaviour
 
     public void DailyRewardCoin(int coin)
     {
-        Umeng.GA.Bonus((double)coin, Umeng.GA.BonusSource.Source5);
+        Umeng.GA.Bonus(coin, Umeng.GA.BonusSource.Source5);
     }
 
     public void DailyRewardItem(string itemKey, int amount)
@@ -86,7 +86,7 @@ public class AnalyticsTool : MonoBehaviour
 
     public void MailRewardCoin(int coin)
     {
-        Umeng.GA.Bonus((double)coin, Umeng.GA.BonusSource.Source2);
+        Umeng.GA.Bonus(coin, Umeng.GA.BonusSource.Source2);
     }
 
     public void MailRewardItem(string itemKey, int amount)

@@ -42,11 +42,10 @@ public class UnitCoinGroup : UnitBase
 	{
 		base.Play();
 		this.selfTrans = this.transform;
-		float yCoin = coinY;
 		switch (this.type)
 		{
 		case CoinGroupType.Run:
-			CoinGroup.GenerateCoin_Run(this.isLeft, yCoin, this.coinCount, 
+			CoinGroup.GenerateCoin_Run(this.isLeft, coinY, this.coinCount, 
 				this.coinInterval, this.leftPos, this.coinArgs, null);
 			SceneBuild.Instance.DestroyUnit(this.transform);
 			break;
