@@ -43,8 +43,7 @@ public class PlayerRole_Batman : PlayerRoleBase
 			passTime += Time.deltaTime;
 			float jumpAmount = passTime / jumpTime;
 
-			Vector3 jumpPosition = Vector3.zero;
-			jumpPosition = Vector3.Lerp(startJumpPosition, startJumpTarget, jumpAmount);
+			Vector3 jumpPosition = Vector3.Lerp(startJumpPosition, startJumpTarget, jumpAmount);
 			jumpPosition.y += startJumpY.Evaluate(jumpAmount);
 
 			playerTrans.localPosition = jumpPosition;

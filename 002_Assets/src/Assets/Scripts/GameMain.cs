@@ -177,7 +177,7 @@ public class GameMain : MonoBehaviour {
 	}
 
 	void OnApplicationFocus(bool isFocus) {
-		if(isFocus == true) {
+		if(isFocus) {
 			PlayerData playerData = GameData.playerData;
 			if(playerData != null) {
 				playerData.Init();
@@ -270,7 +270,7 @@ public class GameMain : MonoBehaviour {
 			return false;
 		}
 
-		if(playerData.isPlayerRated == true) {
+		if(playerData.isPlayerRated) {
 			return false;
 		}
 

@@ -17,7 +17,7 @@ public class PlayerBuffBase : MonoBehaviour
 		}
 		set
 		{
-			if (value == true)
+			if (value)
 			{
 				// auto off 
 				SetBuff(false);

@@ -101,7 +101,7 @@ public class GameController : MonoBehaviour
 				analytics.ToggleEvent("round_distance", desc);
 
 				/*time_cost*/
-				int timeCost = Mathf.RoundToInt(Mathf.RoundToInt(GameTime.time));
+				int timeCost = Mathf.RoundToInt(GameTime.time);
 				desc = string.Format("{0}-{1}", timeCost / 30 * 30, (timeCost / 30 + 1) * 30);
 				analytics.ToggleEvent("round_time", desc);
 

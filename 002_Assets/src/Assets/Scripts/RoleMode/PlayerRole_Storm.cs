@@ -37,8 +37,7 @@ public class PlayerRole_Storm : PlayerRoleBase {
             passTime += Time.deltaTime;
             float percent = passTime / jumpTime;
 
-            Vector3 position = Vector3.zero;
-            position = Vector3.Lerp(startJumpPosition, startJumpTarget, percent);
+            Vector3 position = Vector3.Lerp(startJumpPosition, startJumpTarget, percent);
             position.y += startJumpY.Evaluate(percent);
             playerTrans.localPosition = position;
 

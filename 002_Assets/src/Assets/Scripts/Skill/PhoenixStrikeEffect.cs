@@ -33,8 +33,7 @@ public class PhoenixStrikeEffect : MonoBehaviour {
         string lr = arg[0];
         float y = GameUtils.ParseFloatArg(arg, 1);
 
-        UnitBase unit = null;
-        unit = SceneBuild.CreateUnit(strikeUnit);
+        UnitBase unit = SceneBuild.CreateUnit(strikeUnit);
         if (unit) {
             unit.InitArgs(string.Format(strikeUnitArgs, lr));
             Vector3 position = unit.transform.localPosition;

@@ -264,8 +264,7 @@ public class PlayerData
 
     public TaskData GetTask(int taskID)
     {
-        TaskData taskData = null;
-        taskData = tasks.Find(x => { return x.id == taskID; });
+        TaskData taskData = tasks.Find(x => { return x.id == taskID; });
         if (null == taskData)
         {
             taskData = new TaskData();

@@ -58,7 +58,7 @@ public class UnitClothes : UnitBase
 		if (argsList.Length > 0)
 		{
 			float showPCT = float.Parse(argsList[0]);
-			this.showSubUnit = Random.Range(0f, 1f) < showPCT ? true : false;
+			this.showSubUnit = Random.Range(0f, 1f) < showPCT;
 		}
 		this.subUnitArgs = string.Empty;
 		if (argsList.Length > 1)

@@ -170,7 +170,7 @@ public class UnitCoin : UnitEnemy
 			return;
 		}
 		
-		this.isRotate = GameUtils.ParseIntArg(argsList, 0, 1) == 1 ? true : false;
+		this.isRotate = GameUtils.ParseIntArg(argsList, 0, 1) == 1;
 		string startRotateStr = GameUtils.ParseStringArg(argsList, 1, "random");
 		if (startRotateStr.Equals("random"))
 		{
