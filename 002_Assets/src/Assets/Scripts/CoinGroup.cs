@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using LitJson;
-using UM_GameAnalytics;
+using Umeng;
 
 /// <summary>
 /// 刷金币的脚本
